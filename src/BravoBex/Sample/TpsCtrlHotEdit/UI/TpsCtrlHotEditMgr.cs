@@ -84,9 +84,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         /// <param name="HotEditController">The Controller for which this HotEditControl is created</param>
         /// <param name="TaskName">The Task Name for wich the HotEditControl is required</param>
         public TpsCtrlHotEdit(Controllers.Controller HotEditController, String TaskName)
+            : this(HotEditController, TaskName, false)
         {
-            this._taskName = TaskName;
-            this._controller = HotEditController;
         }
 
         /// <summary>
@@ -98,8 +97,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         /// <param name="TaskName">The Task Name for wich the HotEditControl is required</param>
         /// <param name="PartView">To select Part view for the SelCtrl</param>
         public TpsCtrlHotEdit(Controllers.Controller HotEditController, String TaskName, bool PartView)
-            : this(HotEditController, TaskName)
         {
+            this._taskName = TaskName;
+            this._controller = HotEditController;
             _partView = PartView;
             _showCloseButton = PartView;
 
