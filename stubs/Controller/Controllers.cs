@@ -163,9 +163,10 @@ namespace DRAVEVIO.Robotics.Controllers.FileSystemDomain
 
         public string RemoteDirectory { get; set; }
 
+        /// <summary>Local paths are the pendant's, where \ and / are the same separator.</summary>
         public void PutFile(string localFile, string remoteFile)
         {
-            File.Copy(localFile, Map(remoteFile), true);
+            File.Copy(File.Exists(localFile) ? localFile : localFile.Replace('\\', '/'), Map(remoteFile), true);
         }
 
         public void GetFile(string remoteFile, string localFile)
@@ -175,7 +176,7 @@ namespace DRAVEVIO.Robotics.Controllers.FileSystemDomain
             {
                 throw VirtualController.Error(ReturnCodeRobAPI.FileNotFound, "No file '" + remoteFile + "'");
             }
-            File.Copy(file, localFile, true);
+            File.Copy(file, localFile.Replace('\\', '/'), true);
         }
 
         public ControllerFileSystemInfo[] GetFilesAndDirectories(string searchPattern)
