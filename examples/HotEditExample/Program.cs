@@ -66,7 +66,7 @@ namespace HotEditExample
                 tabs.TabPages.Add(page);
                 panel.Controls.Add(tabs);
                 form.Controls.Add(panel);
-                form.ClientSize = new Size(hotEdit.Width + tabs.Width - tabs.DisplayRectangle.Width, hotEdit.Height + tabs.Height - tabs.DisplayRectangle.Height);
+                form.Load += (sender, e) => form.ClientSize = new Size(hotEdit.Width + tabs.Width - tabs.DisplayRectangle.Width, hotEdit.Height + tabs.Height - tabs.DisplayRectangle.Height);
             }
             else
             {
