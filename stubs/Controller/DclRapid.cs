@@ -464,12 +464,14 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
         public void OffsetRobTarget(Pos trans, Pos rot, ExtJoint ext, CoordinateSystemType coordSys)
         {
             Orient delta = Orient.FromEulerAngles(rot.X, rot.Y, rot.Z);
-            foreach (RapidSymbol symbol in Targets())
+            List<RapidSymbol> symbols = Targets();
+            var targets = symbols.Select(Read).ToList();
+            for (int t = 0; t < symbols.Count; t++)
             {
+                RapidSymbol symbol = symbols[t];
                 lock (symbol)
                 {
-                    var target = new RobTarget();
-                    target.FillFromString(symbol.Value);
+                    RobTarget target = targets[t];
                     Pos move = coordSys == CoordinateSystemType.Tool ? target.Rot.Rotate(trans) : trans;
                     target.Trans = new Pos { X = target.Trans.X + move.X, Y = target.Trans.Y + move.Y, Z = target.Trans.Z + move.Z };
                     target.Rot = coordSys == CoordinateSystemType.Tool ? target.Rot.Multiply(delta) : delta.Multiply(target.Rot);
@@ -523,6 +525,24 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
             {
                 symbol.Original = null;
             }
+        }
+
+        /// <summary>The robtarget value; RAPID_DATATYPE_MISMATCH when it is no robtarget.</summary>
+        private static RobTarget Read(RapidSymbol symbol)
+        {
+            var target = new RobTarget();
+            try
+            {
+                lock (symbol)
+                {
+                    target.FillFromString(symbol.Value);
+                }
+            }
+            catch (Exception)
+            {
+                throw VirtualController.Error(ReturnCodeRobAPI.RAPID_DATATYPE_MISMATCH, "'" + symbol.Name + "' holds no robtarget");
+            }
+            return target;
         }
 
         private List<RapidSymbol> Targets()

@@ -30,10 +30,7 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
     /// </summary>
     public static class GTPUMessageBox
     {
-        /// <summary>
-        /// The <c>Name</c> of the message-box windows.
-        /// </summary>
-        public const string WindowName = "GTPUMessageBox";
+        private const string WindowName = "GTPUMessageBox";
 
         public static void Show(Control owner, MessageBoxEventHandler callback, string text, string caption,
             MessageBoxIcon icon, MessageBoxButtons buttons)

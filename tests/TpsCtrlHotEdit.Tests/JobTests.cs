@@ -204,8 +204,8 @@ namespace HotEdit.Tests
         {
             using (Pendant p = new Pendant())
             {
-                WriteSelection(Path.Combine(p.Folder, "HOME", "Weld.sel"), "T_ROB1", "Seam A of part 1");
-                WriteSelection(Path.Combine(p.Folder, "HOME", "Other.sel"), "T_ROB2", "Another robot");
+                WriteSelection(Path.Combine(p.Folder, "HOME", "Weld.sel"), "T_ROB1", "Seam A of part 1", "pSeamA10", "pSeamA20");
+                WriteSelection(Path.Combine(p.Folder, "HOME", "Other.sel"), "T_ROB2", "Another robot", "pSeamA10");
                 p.Open();
                 p.Menu("File", "Open selection...");
                 object fileManager = Get<object>(p.HotEdit, "_fileManager");
@@ -290,7 +290,9 @@ namespace HotEdit.Tests
                 Assert.Empty(p.ChoiceRows());
 
                 p.Select("MainModule", "TrackMove");
-                System.Threading.Tasks.Task.Run(() => p.HotEdit.ShowProgramChangeMessage2()).Wait();
+                var other = new System.Threading.Thread(() => p.HotEdit.ShowProgramChangeMessage2());
+                other.Start();
+                other.Join();
                 WaitFor(() => MessageBox() != null, "the program change message");
                 Answer("OK");
                 Assert.Empty(p.ChoiceRows());
@@ -351,13 +353,6 @@ namespace HotEdit.Tests
         {
             Pump();
             return Application.OpenForms.OfType<DRAVEVIO.Robotics.Tps.Windows.Forms.AlphaPad>().Last(f => f.Visible);
-        }
-
-        private static void WriteSelection(string file, string task, string description)
-        {
-            File.WriteAllText(file, "<?xml version=\"1.0\"?>\n<!--HotEdit selection file.-->\n<!--Description:-->\n<!--" + description + "-->\n"
-                + "<Task Name=\"" + task + "\">\n  <Module Name=\"ArcWeld\">\n    <Routine Name=\"Weld_Part1\">\n"
-                + "      <Target Name=\"pSeamA10\" />\n      <Target Name=\"pSeamA20\" />\n    </Routine>\n  </Module>\n</Task>\n");
         }
     }
 }

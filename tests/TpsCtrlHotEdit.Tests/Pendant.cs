@@ -288,6 +288,14 @@ namespace HotEdit.Tests
 
         #endregion
 
+        /// <summary>Writes a selection file of routine Weld_Part1 as HotEdit saves one.</summary>
+        public static void WriteSelection(string file, string task, string description, params string[] targets)
+        {
+            File.WriteAllText(file, "<?xml version=\"1.0\"?>\n<!--HotEdit selection file.-->\n<!--Description:-->\n<!--" + description + "-->\n"
+                + "<Task Name=\"" + task + "\">\n  <Module Name=\"ArcWeld\">\n    <Routine Name=\"Weld_Part1\">\n"
+                + string.Concat(targets.Select(t => "      <Target Name=\"" + t + "\" />\n")) + "    </Routine>\n  </Module>\n</Task>\n");
+        }
+
         private static void Copy(string from, string to)
         {
             Directory.CreateDirectory(to);
