@@ -104,12 +104,9 @@ namespace DRAVEVIO.Robotics.Dcl
 
         public class Grant
         {
-            internal Grant(string name)
+            internal Grant()
             {
-                Name = name;
             }
-
-            public string Name { get; private set; }
         }
 
         public OperatingModeType OperatingMode
@@ -125,7 +122,7 @@ namespace DRAVEVIO.Robotics.Dcl
         /// <summary>The grant when the user has the UAS right, else null.</summary>
         public Grant CheckUASRights(string right)
         {
-            return _vc.HasEntry("grant", right) ? new Grant(right) : null;
+            return _vc.HasEntry("grant", right) ? new Grant() : null;
         }
 
         public bool IsOptionPresent(string option)
@@ -212,12 +209,9 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwkRuntime
 {
     public class TafReflectionMessage
     {
-        internal TafReflectionMessage(string category)
+        internal TafReflectionMessage()
         {
-            Category = category;
         }
-
-        public string Category { get; private set; }
     }
 
     /// <summary>Sends XML_FILE_CHANGED to its subscribers, on their UI thread, when fpsettings.xml changes.</summary>
@@ -262,7 +256,7 @@ namespace DRAVEVIO.Robotics.WinCore.TPAppFwkRuntime
             }
             foreach (Subscription s in changed)
             {
-                var message = new TafReflectionMessage(XmlFileChanged);
+                var message = new TafReflectionMessage();
                 var control = s.Subscriber as Control;
                 if (control != null && control.IsHandleCreated)
                 {
