@@ -112,9 +112,7 @@ namespace DRAVEVIO.Robotics.Controllers.RapidDomain
             string[] tasks = parts.Length >= 3 ? new[] { parts[0] } : Directory.GetDirectories(System.IO.Path.Combine(_vc.Folder, "RAPID")).Select(System.IO.Path.GetFileName).ToArray();
             foreach (string task in tasks)
             {
-                RapidSymbol symbol = parts.Length == 1
-                    ? _vc.Symbols(task).FirstOrDefault(d => d.Routine == null && VirtualController.Same(d.Name, parts[0]))
-                    : _vc.Find(parts.Length == 2 ? new[] { task, parts[0], parts[1] } : parts);
+                RapidSymbol symbol = _vc.Find(parts.Length <= 2 ? new[] { task, parts.Length == 1 ? "#SYS" : parts[0], parts[parts.Length - 1] } : parts);
                 if (symbol != null)
                 {
                     return new RapidData(RapidDataInfo.CreateFromUrl(symbol.Url));

@@ -639,7 +639,7 @@ namespace DRAVEVIO.Robotics.Dcl.Rapid
         /// <summary>The data of a data type in the task that the scope URL names (.../RAPID/task).</summary>
         public RapidDataInfoCollection GetRapidData(string scopeUrl, string dataType, bool includeModules, bool includeRoutines, SymbolSearchMethod method)
         {
-            string task = scopeUrl.Substring(scopeUrl.IndexOf("RAPID/", StringComparison.OrdinalIgnoreCase) + 6).Split('/')[0];
+            string task = RapidDataInfo.CreateFromUrl(scopeUrl).TaskName;
             var found = new RapidDataInfoCollection();
             foreach (RapidSymbol symbol in VirtualController.Current.Symbols(task).Where(d => VirtualController.Same(d.Type, dataType)))
             {
