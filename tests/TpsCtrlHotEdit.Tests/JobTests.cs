@@ -114,6 +114,7 @@ namespace HotEdit.Tests
                 Assert.Equal("[[101,50,21],[0,0,1,0],[0,0,0,0],[9E+09,9E+09,9E+09,9E+09,9E+09,9E+09]]", Read("MainModule/pPick"));
                 Assert.Equal(new[] { "pPick 1.4" }, p.ChoiceRows());
                 Assert.Null(p.HotEdit.OffsetExecuteInstance);
+                Assert.False(Find(Get<object>(p.HotEdit, "_cmdBar"), "Apply").Enabled);
 
                 p.Choice.Items[0].SubItems[1].Text = "";
                 p.HotEdit.UpdateDeltaValues();

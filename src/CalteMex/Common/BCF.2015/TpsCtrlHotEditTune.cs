@@ -166,7 +166,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         {
             String orientZero = "0 " + this._tpsRM.GetString("VIEWHE_TXT_DEG");
             this._tuneModeCB.SelectedIndex = (int)TuneMode.Cartesian;
-            this._tuneValZero = true;
             this._deltaTrans.X = 0;
             this._deltaTrans.Y = 0;
             this._deltaTrans.Z = 0;
