@@ -300,10 +300,9 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
 
             _scrollUpButton.Bounds = new Rectangle(0, top, half, ScrollStripHeight);
             _scrollDownButton.Bounds = new Rectangle(half, top, width - half, ScrollStripHeight);
-            _scrollUpButton.Enabled = _topIndex > 0;
-            _scrollDownButton.Enabled = _topIndex < MaxTopIndex;
-            _scrollUpButton.Visible = show;
-            _scrollDownButton.Visible = show;
+            // An arrow that cannot scroll is hidden, not greyed: a tap there lands in the strip, which selects nothing
+            _scrollUpButton.Visible = show && _topIndex > 0;
+            _scrollDownButton.Visible = show && _topIndex < MaxTopIndex;
         }
 
         private void ScrollUpButton_Click(object sender, EventArgs e)
