@@ -7,6 +7,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Xml.Linq;
 using DRAVEVIO.Robotics.Controllers;
 using DRAVEVIO.Robotics.Controllers.Discovery;
@@ -127,6 +128,10 @@ namespace DRAVEVIO.Robotics
                         .Select(f => new RapidModule(task, File.ReadAllText(f)))
                         .ToList();
                     _tasks[task] = modules;
+                    foreach (RapidSymbol flag in modules.SelectMany(m => m.Data).Where(d => Same(d.Name, "PM_SeamDispChang")))
+                    {
+                        flag.Changed += SeamDispChang_Changed;
+                    }
                 }
                 return modules;
             }
@@ -177,6 +182,22 @@ namespace DRAVEVIO.Robotics
         {
             int at = url.IndexOf("RAPID/", StringComparison.OrdinalIgnoreCase);
             return at < 0 ? null : Find(url.Substring(at + 6).Split('/'));
+        }
+
+        /// <summary>
+        /// Plays the arc-welding system's production monitoring task (option PRMO): it takes each record that
+        /// is signalled with PM_SeamDispChang, appends it to HOME/seamdisp.log, and resets the flag from another thread.
+        /// </summary>
+        private void SeamDispChang_Changed(object sender, EventArgs e)
+        {
+            RapidSymbol flag = (RapidSymbol)sender;
+            if (!Same(flag.Value, "TRUE") || !HasEntry("option", "PRMO"))
+            {
+                return;
+            }
+            RapidSymbol record = Find(new[] { flag.Task, flag.Module, "tblSeamDispRec" });
+            File.AppendAllText(Path.Combine(Path.Combine(Folder, "HOME"), "seamdisp.log"), record.Value + Environment.NewLine);
+            ThreadPool.QueueUserWorkItem(state => flag.Write("FALSE"));
         }
 
         internal static bool Same(string a, string b)

@@ -337,16 +337,23 @@ namespace HotEdit.Tests
         }
 
         [Fact]
-        public void Production_monitoring_gets_a_seam_displacement_record_for_each_change()
+        public void Production_monitoring_gets_a_seam_displacement_record_for_each_group_of_a_change()
         {
             using (Pendant p = new Pendant())
             {
                 p.Edit("controller.xml", "<grant name", "<option name=\"PRMO\"/>\n  <grant name");
-                p.Open();
-                p.Select("MainModule", "PickPlace", "pPick (tGripper, wTable)");
-                p.TuneAndApply("_tuneXPositive", 1);
-                WaitFor(() => Read("tAwSys_1/PM_SeamDispChang") == "TRUE", "the record");
-                Assert.Equal("[\"pPick\",\"\",\"\",\"MainModule\",\"\",\"Offset\",1,101,50,20,180,0,180,1,0,0,0,0,0,\"UserID\",\"T_ROB1\"]", Read("tAwSys_1/tblSeamDispRec"));
+                p.OpenPartView();
+                p.TapTree("part1");
+                p.Select("Seam_A");
+                p.TuneAndApply("_tuneXPositive", 3);
+                string log = Path.Combine(p.Folder, "HOME", "seamdisp.log");
+                Func<string[]> records = () => { try { return File.ReadAllLines(log); } catch (IOException) { return new string[0]; } };
+                WaitFor(() => records().Length == 2 && Read("tAwSys_1/PM_SeamDispChang") == "FALSE", "two records taken");
+                Assert.Equal(new[]
+                {
+                    "[\"pSeamA10\",\"part1\",\"Seam_A\",\"ArcWeld\",\"part1\",\"Offset\",3,3,0,0,180,0,180,3,0,0,0,0,0,\"UserID\",\"T_ROB1\"]",
+                    "[\"pSeamA30\",\"part1\",\"Seam_A\",\"ArcWeld\",\"part1\",\"Offset\",3,203,0,0,180,0,180,3,0,0,0,0,0,\"UserID\",\"T_ROB1\"]"
+                }, records());
             }
         }
 
