@@ -47,11 +47,18 @@ namespace HotEdit.Tests
         [Fact]
         public void Select_a_target_or_a_routine_into_the_choice_list_and_remove_one()
         {
-            using (Pendant p = new Pendant().Open())
+            using (Pendant p = new Pendant())
             {
+                // a routine that moves through a procedure of its own: its targets show no tool, so the choice list finds their neighbours
+                p.Edit(Path.Combine("RAPID", "T_ROB1", "MainModule.mod"), "ENDMODULE", "    PROC Approach()\n        MoveSafe pHome;\n        MoveSafe pPick;\n    ENDPROC\n\n"
+                    + "    PROC MoveSafe(robtarget target)\n        MoveJ target, v1000, z50, tool0;\n    ENDPROC\nENDMODULE");
+                p.Open();
                 p.Select("MainModule", "PickPlace", "pPick (tGripper, wTable)");
                 Assert.Equal(new[] { "pPick 0.0" }, p.ChoiceRows());
-                p.Select("TrackMove");
+                p.Select("Approach", "pPick");
+                p.Select("pHome");
+                Assert.Equal(new[] { "pHome 0.0", "pPick 0.0" }, p.ChoiceRows());
+                p.Select("PickPlace", "TrackMove");
                 Assert.Equal(new[] { "pTrack10 0.0", "pTrack20 0.0" }, p.ChoiceRows());
                 Tap(p.Choice, "pTrack10");
                 PressRowButton(p.Choice);

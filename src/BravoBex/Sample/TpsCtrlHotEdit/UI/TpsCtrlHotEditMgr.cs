@@ -1298,7 +1298,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                             targetListItem = new DRAVEVIO.Robotics.Tps.Windows.Forms.ListViewItem();
 
                             indexInt = 0;
-                            insertPos = 0;
+                            insertPos = -1;
 
                             foreach (DRAVEVIO.Robotics.Tps.Windows.Forms.ListViewItem testItem in _choiceCtrl.TargetList.Items)
                             {
@@ -1354,7 +1354,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
                                 targetListItem.SubItems[1].ForeColor = System.Drawing.Color.IndianRed;
 
-                                if (insertPos == 0)
+                                if (insertPos < 0)
                                 {
                                     _choiceCtrl.TargetList.Items.Add(targetListItem);
                                 }
