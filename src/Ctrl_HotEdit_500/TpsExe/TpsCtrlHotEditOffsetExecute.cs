@@ -596,6 +596,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
       RapidData rd = null;
       TargetData td = null;
       int tgtIdx = 0;
+      int offsetCount = 0;
       double dispMag = 0.0;
       double rotMag = 0.0;
       try
@@ -613,6 +614,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
           {
             td = new TargetData(target);
             td.OffsetRobTarget(session.TransOffset, session.RotOffset, session.ExtOffset, session.CoordSys);
+            offsetCount++;
             if (_logToProdMonitoring)
             {
                 if (dispMag > 0 || rotMag > 0)
@@ -671,6 +673,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 InvertOffsetPose(session);
           
                 //Restore the Offset
+                tgtIdx = offsetCount;
                 while (tgtIdx > 0)
                 {
                     TargetInfo target = (TargetInfo)session.TargetInfoCol[(tgtIdx - 1)];
