@@ -816,7 +816,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     _selectCtrl.Location = new System.Drawing.Point(0, 0);
 
                     _selectCtrl.ObjectSelected += new EventHandler(_selectCtrl_ObjectSelected);
-                    _selectCtrl.PrimarySelctedChanged += new EventHandler(_selectCtrl_PrimarySelectedChanged);
+                    _selectCtrl.PrimarySelectedChanged += new EventHandler(_selectCtrl_PrimarySelectedChanged);
                     _selectCtrl.ObjectActivated += new EventHandler(_selectCtrl_ObjectActivated);
 
                     _ctrlPanel.Controls.Add(_selectCtrl);

@@ -35,7 +35,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             {
                 if (_partView)
                 {
-                    TpsCtrlHotEditTreeNode nd = (TpsCtrlHotEditTreeNode)_tpsTree.SelectedNode;
+                    TpsCtrlHotEditTreeNode nd = _tpsTree.SelectedNode;
                     while (nd.Parent != null)
                     {
                         nd = (TpsCtrlHotEditTreeNode)nd.Parent;
@@ -103,47 +103,14 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
         #region Events
 
-        private EventHandler ObjectSelectedEvent;
         /// <summary>
         /// Raised when object is selected
         /// </summary>
-        public event EventHandler ObjectSelected
-        {
-            add
-            {
-                ObjectSelectedEvent += value;
-            }
-            remove
-            {
-                ObjectSelectedEvent -= value;
-            }
-        }
+        public event EventHandler ObjectSelected;
 
-        private EventHandler PrimarySelctedChangedEvent;
-        public event EventHandler PrimarySelctedChanged
-        {
-            add
-            {
-                PrimarySelctedChangedEvent += value;
-            }
-            remove
-            {
-                PrimarySelctedChangedEvent -= value;
-            }
-        }
+        public event EventHandler PrimarySelectedChanged;
 
-        private EventHandler ObjectActivatedEvent;
-        public event EventHandler ObjectActivated
-        {
-            add
-            {
-                ObjectActivatedEvent += value;
-            }
-            remove
-            {
-                ObjectActivatedEvent -= value;
-            }
-        }
+        public event EventHandler ObjectActivated;
 
         #endregion
 
@@ -175,7 +142,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             TaskInfo ti;
             ModuleInfo[] mi;
             Module mod;
-            bool holdOn_1 = true;
+            bool disposeModule = true;
             bool typeMatch = true;
 
             try
@@ -194,7 +161,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 // Go thorugh all the modules
                 foreach (ModuleInfo modInfo in mi)
                 {
-                    holdOn_1 = true;
+                    disposeModule = true;
                     mod = new Module(modInfo);
 
                     if ((modInfo.Type == ModuleType.Program) &&
@@ -222,7 +189,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                                 TpsCtrlHotEditTreeNode node = new TpsCtrlHotEditTreeNode();
                                 node.Text = modInfo.Name;
                                 node.Tag = mod;
-                                holdOn_1 = false;
+                                disposeModule = false;
 
                                 //insert in alfabetical order
                                 if (_tpsTree.Nodes.Count > 0)
@@ -240,7 +207,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         }
                     }
 
-                    if (holdOn_1)
+                    if (disposeModule)
                     {
                         mod.Dispose();
                     }
@@ -274,7 +241,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 // Change the cursor to a waitcursor
                 Cursor.Current = Cursors.WaitCursor;
 
-                string partFile = string.Empty;
+                string taskUrl = string.Empty;
                 ModuleInfo[] mi = new ModuleInfo[0];
                 TaskInfo ti = new TaskInfo(_taskName);
 
@@ -289,7 +256,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 int i;
                 int j;
                 string[] partUrl;
-                bool holdOn_1;
+                bool routineFound;
                 RoutineInfo[] ri;
                 Module mod;
                 ModuleInfo modInfo;
@@ -297,108 +264,105 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 RoutineInfo tRouInfo;
                 Routine tRou;
 
+                _partView = true;
+                taskUrl = _controllerName + "/RAPID/" + _taskName;
+                RapidDataInfoCollection rdic = _rdBrowser.GetRapidData(taskUrl, "partdata", true, true,
+                    SymbolSearchMethod.All);
+
+                for (int k = 0; k < rdic.Count; k++)
                 {
-                    RapidDataInfoCollection rdic = new RapidDataInfoCollection();
-                    _partView = true;
-                    partFile = _controllerName + "/RAPID/" + _taskName;
-                    rdic = _rdBrowser.GetRapidData(partFile, "partdata", true, true,
-                        SymbolSearchMethod.All);
-
-                    for (int k = 0; k < rdic.Count; k++)
+                    rtnName = string.Empty;
+                    procName = string.Empty;
+                    j = 0;
+                    partUrl = rdic[k].Url.Split('/');
+                    if (partUrl.Length <= 4)
                     {
-                        rtnName = string.Empty;
-                        procName = string.Empty;
-                        j = 0;
-                        partUrl = rdic[k].Url.Split('/');
-                        if (partUrl.Length <= 4)
-                        {
-                            procName = _rdBrowser.ReadCurrentValue(rdic[k]);
+                        procName = _rdBrowser.ReadCurrentValue(rdic[k]);
 
-                            // If seam has no casting remove the prefix = at the beginning of the statement
-                            if (procName.IndexOf("@") <= 0)
-                            {
-                            	procName = procName.Remove(0, 2);
-                            	i = procName.IndexOf("\"", 0, procName.Length);
-                            	procName = procName.Remove(i, procName.Length - i);
-                            	i = procName.IndexOf(":", 0, procName.Length);
-                            	if (i > 0) // if routine name and procedure name are specified
-                            	{
-                            		rtnName = procName.Remove(i, procName.Length - i);
-                            		procName = procName.Remove(0, i + 1);
-                            	}
-                            	else
-                            	{
-                            		foreach (ModuleInfo modInfo2 in mi)
-                            		{
-                            			holdOn_1 = false;
-                            			if (modInfo2.Type == ModuleType.Program)
-                            			{
-                            				if ((!modInfo2.IsEncoded) && (!modInfo2.IsNoStepIn) && (!modInfo2.IsNoView) && (!modInfo2.IsReadOnly) && (!modInfo2.IsViewOnly))
-                            				{
-                            					tmod = new Module(modInfo2);
-                            					try
-                            					{
-                            						ri = tmod.Routines;
-                            						foreach (RoutineInfo rout in ri)
-                            						{
-                            							if (rout.Name == procName)
-                            							{
-                            								holdOn_1 = true;
-                            								break;
-                            							}
-                            						}
-                            					}
-                            					finally
-                            					{
-                            						if (tmod != null)
-                            							((IDisposable)tmod).Dispose();
-                            					}
-                            				}
-                            				if (holdOn_1)
-                            				{
-                            					rtnName = modInfo2.Name;
-                            					break;
-                            				}
-                            			}
-                            		}
-                            	}
-                            	
-                            	if (!string.IsNullOrEmpty(rtnName))
-                            	{
-                            		modInfo = new ModuleInfo(rtnName, ti);
-                            		mod = new Module(modInfo);
-                            		try
-                            		{
-                            			tRouInfo = new RoutineInfo(procName, modInfo);
-                            			tRou = new Routine(tRouInfo, mod);
-                            			
-                            			node = new TpsCtrlHotEditTreeNode();
-                            			node.Text = rdic[k].Name;
-                            			node.Tag = tRou;
-                            			
-                            			if (_tpsTree.Nodes.Count > 0)
-                            			{
-                            				for (; j < _tpsTree.Nodes.Count; j++)
-                            				{
-                            					if (rdic[k].Name.CompareTo(((TpsCtrlHotEditTreeNode)_tpsTree.Nodes[j]).Text) <= 0)
-                            					{
-                            						break;
-                            					}
-                            				}
-                            			}
-                            			_tpsTree.Nodes.Insert(j, node);
-                            		}
-                            		finally
-                            		{
-                            			if (mod != null)
-                            				((IDisposable)mod).Dispose();
-                            		}
-                            	}
-                            }
+                        // If seam has no casting remove the prefix = at the beginning of the statement
+                        if (procName.IndexOf("@") <= 0)
+                        {
+                        	procName = procName.Remove(0, 2);
+                        	i = procName.IndexOf("\"", 0, procName.Length);
+                        	procName = procName.Remove(i, procName.Length - i);
+                        	i = procName.IndexOf(":", 0, procName.Length);
+                        	if (i > 0) // if routine name and procedure name are specified
+                        	{
+                        		rtnName = procName.Remove(i, procName.Length - i);
+                        		procName = procName.Remove(0, i + 1);
+                        	}
+                        	else
+                        	{
+                        		foreach (ModuleInfo modInfo2 in mi)
+                        		{
+                        			routineFound = false;
+                        			if (modInfo2.Type == ModuleType.Program)
+                        			{
+                        				if ((!modInfo2.IsEncoded) && (!modInfo2.IsNoStepIn) && (!modInfo2.IsNoView) && (!modInfo2.IsReadOnly) && (!modInfo2.IsViewOnly))
+                        				{
+                        					tmod = new Module(modInfo2);
+                        					try
+                        					{
+                        						ri = tmod.Routines;
+                        						foreach (RoutineInfo rout in ri)
+                        						{
+                        							if (rout.Name == procName)
+                        							{
+                        								routineFound = true;
+                        								break;
+                        							}
+                        						}
+                        					}
+                        					finally
+                        					{
+                        						if (tmod != null)
+                        							tmod.Dispose();
+                        					}
+                        				}
+                        				if (routineFound)
+                        				{
+                        					rtnName = modInfo2.Name;
+                        					break;
+                        				}
+                        			}
+                        		}
+                        	}
+                        	
+                        	if (!string.IsNullOrEmpty(rtnName))
+                        	{
+                        		modInfo = new ModuleInfo(rtnName, ti);
+                        		mod = new Module(modInfo);
+                        		try
+                        		{
+                        			tRouInfo = new RoutineInfo(procName, modInfo);
+                        			tRou = new Routine(tRouInfo, mod);
+                        			
+                        			node = new TpsCtrlHotEditTreeNode();
+                        			node.Text = rdic[k].Name;
+                        			node.Tag = tRou;
+                        			
+                        			if (_tpsTree.Nodes.Count > 0)
+                        			{
+                        				for (; j < _tpsTree.Nodes.Count; j++)
+                        				{
+                        					if (rdic[k].Name.CompareTo(((TpsCtrlHotEditTreeNode)_tpsTree.Nodes[j]).Text) <= 0)
+                        					{
+                        						break;
+                        					}
+                        				}
+                        			}
+                        			_tpsTree.Nodes.Insert(j, node);
+                        		}
+                        		finally
+                        		{
+                        			if (mod != null)
+                        				mod.Dispose();
+                        		}
+                        	}
                         }
                     }
-                    _tpsTree.Update();
                 }
+                _tpsTree.Update();
             }
             catch (DRAVEVIO.Robotics.GeneralException ex)
             {
@@ -432,7 +396,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 if (_tpsTree.SelectedNode.Tag is Routine)
                 {
                     _prevRtnName = _tpsTree.SelectedNode.Text;
-                    PrimarySelctedChangedEvent(this, null);
+                    PrimarySelectedChanged(this, null);
 
                     for (int j = _tpsTree.SelectedNode.Nodes.Count; j > 0; j--)
                     {
@@ -444,7 +408,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     int curidx = 0;
                     if (_tpsTree.SelectedNode.Parent.Text != _prevRtnName)
                     {
-                        PrimarySelctedChangedEvent(this, null);
+                        PrimarySelectedChanged(this, null);
                     }
                     _prevRtnName = _tpsTree.SelectedNode.Parent.Text;
                     curidx = _tpsTree.SelectedNode.Index;
@@ -460,7 +424,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 }
                 else if (_tpsTree.SelectedNode.Tag is TargetCollection)
                 {
-                    PrimarySelctedChangedEvent(this, null);
+                    PrimarySelectedChanged(this, null);
                     foreach (TargetInfo ti in (TargetCollection)_tpsTree.SelectedNode.Tag)
                     {
                         TargetInfoSequential tis = new TargetInfoSequential(ti);
@@ -543,7 +507,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     ModuleNodeActivated();
                 }
 
-                ObjectActivatedEvent(this, null);
+                ObjectActivated(this, null);
             }
             catch (Exception ex)
             {
@@ -667,8 +631,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     {
                         bool firstmp = true;
                         _tpsTree.SelectedNode.Nodes[0].Remove();
-                        mod = (Module)((Module)_tpsTree.SelectedNode.Parent.Tag);
-                        rou = (Routine)((Routine)_tpsTree.SelectedNode.Tag);
+                        mod = (Module)_tpsTree.SelectedNode.Parent.Tag;
+                        rou = (Routine)_tpsTree.SelectedNode.Tag;
                         TargetCollection pos_mp = GetModPossiblePositions(mod, rou.TextPos);
 
                         removeDuplicate(pos_mp, 0);
@@ -690,7 +654,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                                 }
                                 node = new TpsCtrlHotEditTreeNode();
                                 ArgumentInfo[] ai = mod.GetRoutineArguments(pos_mp[i].TextRange);
-                                TextPos tp = new TextPos(); ;
+                                TextPos tp = new TextPos();
                                 StringBuilder sbToolWObj = new StringBuilder();
 
                                 sbToolWObj.Append(tigt.Name);
@@ -784,22 +748,22 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
         private bool IsValidRobTarget(TargetInfo ti)
         {
-            string tsk_name;
-            ArrayList out_arr;
+            string targetValue;
+            ArrayList subValues;
             try
             {
-                tsk_name = "";
-                out_arr = new ArrayList();
-                string[] planting = ti.SymbolUrl.Split(new char[] { '/' });
+                targetValue = "";
+                subValues = new ArrayList();
+                string[] urlParts = ti.SymbolUrl.Split(new char[] { '/' });
 
-                if (planting.Length > 4)
+                if (urlParts.Length > 4)
                 {
                     return false;
                 }
-                tsk_name = _rdBrowser.ReadCurrentValue(ti.TextRange.ModuleInfo.TaskInfo.ControllerID + "/" + ti.SymbolUrl);
+                targetValue = _rdBrowser.ReadCurrentValue(ti.TextRange.ModuleInfo.TaskInfo.ControllerID + "/" + ti.SymbolUrl);
 
-                out_arr = RapidDataConverter.GetSubValues2(tsk_name, false);
-                if (out_arr.Count > 2)
+                subValues = RapidDataConverter.GetSubValues2(targetValue, false);
+                if (subValues.Count > 2)
                 {
                     return true;
                 }
@@ -939,9 +903,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         }
                         else
                         {
-                            TargetCollection mp;
-                            mp = new TargetCollection();
-                            mp = mod.ModPossible((TextPos)pp);
+                            TargetCollection mp = mod.ModPossible(pp);
                             node.Selectable = true;
                             node.Tag = mp;
 
@@ -1388,7 +1350,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 }
             }
 
-            ObjectSelectedEvent(this, e);
+            ObjectSelected(this, e);
         }
         #endregion
 
