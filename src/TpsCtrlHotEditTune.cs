@@ -17,7 +17,6 @@ using RobTarget = DRAVEVIO.Robotics.Controllers.RapidDomain.RobTarget;
 using ExtJoint = DRAVEVIO.Robotics.Controllers.RapidDomain.ExtJoint;
 using Pos = DRAVEVIO.Robotics.Controllers.RapidDomain.Pos;
 using System.Resources;
-using System.Runtime.CompilerServices;
 
 namespace DRAVEVIO.Robotics.Tps.Controls
 {
@@ -146,7 +145,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 this._deltaRot = new Pos();
                 _cartesianIncr = 1;
                 _orientIncr = 1;
-                _tuneCoordSys = global::DRAVEVIO.Robotics.Controllers.RapidDomain.CoordinateSystemType.WorkObject;
+                _tuneCoordSys = Controllers.RapidDomain.CoordinateSystemType.WorkObject;
                 _tuneMode = TuneMode.Cartesian;
                 _extJointState = new DRAVEVIO.Robotics.Dcl.Rapid.RobJointState[maxNumberOfExternalAxis];
                 this._motion = new Motion();
@@ -1151,7 +1150,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                                     _currentTask = new Task(new TaskInfo(rapidData.RapidDataInfo.TaskName));
                                 }
 
-                                this._currentTask.GetExternalAxisJointState(6, this._extJointState);
+                                this._currentTask.GetExternalAxisJointState(maxNumberOfExternalAxis, this._extJointState);
 
                             }
 
