@@ -247,7 +247,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					int count = this.Items.Count;
 					for(int i = 0; i < count; i++)
 					{
-						Windows.Forms.ListViewItem li = this.Items[i] as Windows.Forms.ListViewItem;
+						Windows.Forms.ListViewItem li = this.Items[i];
 
 						if (value == li.Text)
 						{

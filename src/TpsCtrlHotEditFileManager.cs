@@ -324,7 +324,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			}
 			catch(Exception exc)
 			{
-				ExceptionHelp.GenerateException(this, "TpsCtrlHotEditFileManager", exc, new object[0]);
+				ExceptionHelp.GenerateException(this, "TpsCtrlHotEditFileManager", exc);
 			}
 		}
 
@@ -411,9 +411,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			try
 			{
 				// Create the file
-				XmlTextWriter textWriter = null;
-
-				textWriter = new XmlTextWriter( SelectionFilePath, System.Text.Encoding.Unicode ); 
+				XmlTextWriter textWriter = new XmlTextWriter( SelectionFilePath, System.Text.Encoding.Unicode ); 
 				textWriter.Formatting = Formatting.Indented;
 				textWriter.WriteStartDocument();
 
@@ -480,7 +478,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 string RtnName = "";
                 string ModuleName = "";
 
-                GetModuleAndRoutineFromTargetInfo(((TargetInfoSequential)_targetInfoSeqCol[0]), out ModuleName, out RtnName);
+                GetModuleAndRoutineFromTargetInfo((TargetInfoSequential)_targetInfoSeqCol[0], out ModuleName, out RtnName);
 
                 _dclController.GetSystemPath(ref consystempath, ref dsqcpath);
 
@@ -659,9 +657,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 				aRtn = new Routine( ri, aModule );
 
-				TargetCollection tlTargets = new DRAVEVIO.Robotics.Dcl.Rapid.TargetCollection();
-
-				tlTargets = aModule.ModPossible( aRtn.TextPos );
+				TargetCollection tlTargets = aModule.ModPossible( aRtn.TextPos );
 
 				SearchNext = false;
 
@@ -995,7 +991,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			}
 			catch(Exception exc)
 			{
-				ExceptionHelp.GenerateException( this, "_formatDate", exc, new object[0] );
+				ExceptionHelp.GenerateException( this, "_formatDate", exc );
 			}
 
 			return formatedDate;
@@ -1023,7 +1019,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			}
 			catch(Exception exc)
 			{
-				ExceptionHelp.GenerateException( this, "FormatInteger", exc, new object[0] );
+				ExceptionHelp.GenerateException( this, "FormatInteger", exc );
 			}
 			return formatedInt;
 		}
@@ -1116,7 +1112,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			}
 			catch(Exception exc)
 			{
-				ExceptionHelp.GenerateException( this, "Dispose", exc, new object[0] );
+				ExceptionHelp.GenerateException( this, "Dispose", exc );
 			}
 		}
 		#endregion

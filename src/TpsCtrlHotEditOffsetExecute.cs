@@ -90,7 +90,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
     {
       get
       {
-        if ((_currentSession.TargetInfoCol.Count <= 0))
+        if (_currentSession.TargetInfoCol.Count <= 0)
         {
           switch (_state)
           {
@@ -205,7 +205,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
       int i = 0;
       try
       {
-        if ((_state == State.Ready || _state == State.TargetsLoaded))
+        if (_state == State.Ready || _state == State.TargetsLoaded)
         {
             if (_logToProdMonitoring)
                 _seamDispParams = new SeamDispParam[_currentSession.TargetInfoCol.Count];
@@ -341,7 +341,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
       int i = 0;
       try
       {
-        if ((_state == State.Ready || _state == State.TargetsLoaded))
+        if (_state == State.Ready || _state == State.TargetsLoaded)
         {
           if (_logToProdMonitoring)
             _seamDispParams = new SeamDispParam[_currentSession.TargetInfoCol.Count];
@@ -527,7 +527,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
       try
       {
         Cursor.Current = Cursors.WaitCursor;
-        if ((_state == State.Ready))
+        if (_state == State.Ready)
         {
           //Queue current session
           _pendingSessionsCol.Add(_currentSession);
@@ -539,7 +539,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             TuneSession session = (TuneSession)_pendingSessionsCol[i];
             if (PerformPartCheck)
             {
-              TargetInfo ti = (TargetInfo)(session).TargetInfoCol[0];
+              TargetInfo ti = (TargetInfo)session.TargetInfoCol[0];
               string sInstanceUrl = ti.Url;
               sInstanceUrl = sInstanceUrl + "/" + session.PartName;
               // Perform Offset only if Part in targetUrl is not the part currently executing
@@ -718,7 +718,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         try
         {
             _autoResetEvt = new AutoResetEvent(false);
-            rdSeamDispRecords = (RapidData)_controller.Rapid.GetRapidData("tblSeamDispRec");
+            rdSeamDispRecords = _controller.Rapid.GetRapidData("tblSeamDispRec");
             for (int i = 0; i <= _seamDispParams.Length - 1; i++)
             {
                 uddata = (UserDefined)rdSeamDispRecords.Value;
