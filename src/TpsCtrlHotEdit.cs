@@ -1112,8 +1112,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 int comma_pos = 0;
                 int last_comma_pos = 0;
 
-                ArrayList subvalues = new ArrayList();
-                subvalues = RapidDataConverter.GetSubValues2(RobTargetVal, false);
+                ArrayList subvalues = RapidDataConverter.GetSubValues2(RobTargetVal, false);
                 hlpString = subvalues[0].ToString();
                 hlpString = hlpString.Substring(1, hlpString.Length - 2);
 
@@ -1252,7 +1251,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             {
                 Cursor.Current = Cursors.WaitCursor;
 
-                ArrayList tempObj;
+                ArrayList selectedObjects;
                 String prevObjName = String.Empty;
                 String nextObjName = String.Empty;
 
@@ -1267,17 +1266,17 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
                 float targetOffset = 0;
 
-                int tempInt = 0;
-                int indexInt = 0;
+                int objectIndex = 0;
+                int itemIndex = 0;
                 int insertPos = 0;
 
-                tempObj = _selectCtrl.GetCurrentSelection(out prevObjName, out nextObjName);
+                selectedObjects = _selectCtrl.GetCurrentSelection(out prevObjName, out nextObjName);
 
-                for (tempInt = 0; tempInt < tempObj.Count; tempInt++)
+                for (objectIndex = 0; objectIndex < selectedObjects.Count; objectIndex++)
                 {
-                    if (!(tempObj[tempInt] is String))
+                    if (!(selectedObjects[objectIndex] is String))
                     {
-                        selectedTargetInfoSeq = ((TargetInfoSequential)tempObj[tempInt]);
+                        selectedTargetInfoSeq = (TargetInfoSequential)selectedObjects[objectIndex];
                         selectedTargetInfo = new TargetInfo(selectedTargetInfoSeq.Name, selectedTargetInfoSeq.Url, selectedTargetInfoSeq.TextRange);
 
                         selectedTargetInfoSeqMod = new TargetInfoSequential(selectedTargetInfo);
@@ -1288,7 +1287,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                             setSubsequent = true;
                         }
 
-                        if (tempInt == tempObj.Count - 1)
+                        if (objectIndex == selectedObjects.Count - 1)
                         {
                             selectedTargetInfoSeqMod.Subsequent = false;
                         }
@@ -1297,7 +1296,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         {
                             targetListItem = new DRAVEVIO.Robotics.Tps.Windows.Forms.ListViewItem();
 
-                            indexInt = 0;
+                            itemIndex = 0;
                             insertPos = -1;
 
                             foreach (DRAVEVIO.Robotics.Tps.Windows.Forms.ListViewItem testItem in _choiceCtrl.TargetList.Items)
@@ -1311,17 +1310,17 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                                 if (testItem.Text == prevObjName)
                                 {
                                     selectedTargetInfoSeqMod.Subsequent = true;
-                                    insertPos = indexInt + 1;
+                                    insertPos = itemIndex + 1;
                                 }
                                 else
                                 {
                                     if (testItem.Text == nextObjName)
                                     {
                                         ((TargetInfoSequential)testItem.Tag).Subsequent = true;
-                                        insertPos = indexInt;
+                                        insertPos = itemIndex;
                                     }
                                 }
-                                indexInt = indexInt + 1;
+                                itemIndex = itemIndex + 1;
                             }
 
                             if (targetInfoExists)
@@ -1704,14 +1703,14 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
                 _fileManager = new TpsCtrlHotEditFileManager(_controller, _taskName, TpsCtrlHotEditFileManager.ActionType.SaveAs, this._partView);
                 _fileManager.Location = new System.Drawing.Point(0, 0);
-                _fileManager.Closed += new EventHandler(_fileManger_Closed);
+                _fileManager.Closed += new EventHandler(_fileManager_Closed);
                 this.Controls.Add(_fileManager);
                 _fileManager.BringToFront();
 
                 targetInfoSeqCol = new ArrayList();
                 foreach (DRAVEVIO.Robotics.Tps.Windows.Forms.ListViewItem item in _choiceCtrl.TargetList.Items)
                 {
-                    targetInfoSeq = ((TargetInfoSequential)item.Tag);
+                    targetInfoSeq = (TargetInfoSequential)item.Tag;
                     targetInfoSeqCol.Add(targetInfoSeq);
                 }
 
@@ -1730,7 +1729,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             {
                 _fileManager = new TpsCtrlHotEditFileManager(_controller, _taskName, TpsCtrlHotEditFileManager.ActionType.Open, false);
                 _fileManager.Location = new System.Drawing.Point(0, 0);
-                _fileManager.Closed += new EventHandler(_fileManger_Closed);
+                _fileManager.Closed += new EventHandler(_fileManager_Closed);
                 this.Controls.Add(_fileManager);
                 _fileManager.BringToFront();
             }
@@ -2057,7 +2056,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             }
         }
 
-        private void _fileManger_Closed(Object sender, EventArgs e)
+        private void _fileManager_Closed(Object sender, EventArgs e)
         {
             try
             {
@@ -2065,7 +2064,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             }
             catch (Exception ex)
             {
-                ExceptionHelp.HandleException(this, "_fileManger_Closed", ex);
+                ExceptionHelp.HandleException(this, "_fileManager_Closed", ex);
             }
         }
         #endregion
