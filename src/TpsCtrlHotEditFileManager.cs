@@ -124,7 +124,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         /// 描述框
         /// Description textbox
 		/// </summary>
-        private TextBox _tbDecription;
+        private TextBox _tbDescription;
 		/// <summary>
         /// 名字标签
         /// Name label
@@ -292,13 +292,13 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 						_fileGroupBox.Controls.Add( _tbFileName );
 
 						// Description textbox
-						_tbDecription = new TextBox();
-						_tbDecription.Location = new Point(110,80);
-						_tbDecription.Size = new Size(450,107);
-						_tbDecription.Multiline = true;
-						_tbDecription.Font = DRAVEVIO.Robotics.Tps.Windows.Forms.TpsFont.Font9b;
-						_tbDecription.Text = _tpsRM.GetString( "VIEWHE_TXT_FMNODESCR" );
-						_fileGroupBox.Controls.Add( _tbDecription );
+						_tbDescription = new TextBox();
+						_tbDescription.Location = new Point(110,80);
+						_tbDescription.Size = new Size(450,107);
+						_tbDescription.Multiline = true;
+						_tbDescription.Font = DRAVEVIO.Robotics.Tps.Windows.Forms.TpsFont.Font9b;
+						_tbDescription.Text = _tpsRM.GetString( "VIEWHE_TXT_FMNODESCR" );
+						_fileGroupBox.Controls.Add( _tbDescription );
 
 						// Name button
 						_nameButton = new DRAVEVIO.Robotics.Tps.Windows.Forms.Button();
@@ -493,7 +493,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 textWriter.WriteComment("HotEdit selection file.");
                 
                 textWriter.WriteComment("Description:");
-                textWriter.WriteComment(_tbDecription.Text);
+                textWriter.WriteComment(_tbDescription.Text);
 
 
                 textWriter.WriteStartElement("Task");
@@ -1082,10 +1082,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 							_tbFileName = null;
 						}
 
-						if (_tbDecription != null)
+						if (_tbDescription != null)
 						{
-							_tbDecription.Dispose();
-							_tbDecription = null;
+							_tbDescription.Dispose();
+							_tbDescription = null;
 						}
 
 						if (_lblName != null)
@@ -1306,7 +1306,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		{
 			try
 			{
-				_tbDecription.Text = _alphaPad.SelectedText;
+				_tbDescription.Text = _alphaPad.SelectedText;
 
 				_alphaPad.Dispose();
 			}
