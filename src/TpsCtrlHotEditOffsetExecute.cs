@@ -756,9 +756,12 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             if (rdSeamDispRecords != null)
                 rdSeamDispRecords.Dispose();
             rdSeamDispRecords = null;            
-            if (_autoResetEvt != null)
-                _autoResetEvt.Close();
-            _autoResetEvt = null;
+            lock (_autoResetEvtLock)
+            {
+                if (_autoResetEvt != null)
+                    _autoResetEvt.Close();
+                _autoResetEvt = null;
+            }
 
 
         }
@@ -775,9 +778,12 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             if (rdSeamDispRecords != null)
                 rdSeamDispRecords.Dispose();
             rdSeamDispRecords = null;
-            if (_autoResetEvt != null)
-                _autoResetEvt.Close();
-            _autoResetEvt = null;
+            lock (_autoResetEvtLock)
+            {
+                if (_autoResetEvt != null)
+                    _autoResetEvt.Close();
+                _autoResetEvt = null;
+            }
         }
     }
 
@@ -788,9 +794,12 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         Bool bData = (Bool)_rdSeamDispChange.Value;
         if (!(bool)bData)
         {
-          if (_autoResetEvt != null)
+          lock (_autoResetEvtLock)
           {
-            _autoResetEvt.Set();
+            if (_autoResetEvt != null)
+            {
+              _autoResetEvt.Set();
+            }
           }
         }
       }
@@ -976,6 +985,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
     private SeamDispParam[] _seamDispParams;
     private RapidData _rdSeamDispChange;
     private AutoResetEvent _autoResetEvt;
+    private readonly object _autoResetEvtLock = new object();
     public struct SeamDispParam
     {
         public string TargetName;
