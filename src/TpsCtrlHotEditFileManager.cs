@@ -408,10 +408,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         /// <param name="TargetNames">目标名字</param>
 		public void CreateLocalSelectionFile(string SelectionFilePath, string TaskName, string ModuleName, string RoutineName, string[] TargetNames)
 		{
+			XmlTextWriter textWriter = null;
 			try
 			{
 				// Create the file
-				XmlTextWriter textWriter = new XmlTextWriter( SelectionFilePath, System.Text.Encoding.Unicode ); 
+				textWriter = new XmlTextWriter( SelectionFilePath, System.Text.Encoding.Unicode ); 
 				textWriter.Formatting = Formatting.Indented;
 				textWriter.WriteStartDocument();
 
@@ -456,6 +457,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			catch(Exception exc)
 			{
 				ExceptionHelp.GenerateException(this, "CreateLocalSelectionToFile", exc);
+			}
+			finally
+			{
+				if (textWriter != null)
+					textWriter.Close();
 			}
 		}
 		#endregion
@@ -546,6 +552,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             catch (Exception exc)
             {
                 ExceptionHelp.GenerateException(this, "SaveSelectionToFile", exc);
+            }
+            finally
+            {
+                if (textWriter != null)
+                    textWriter.Close();
             }
         }
 
@@ -924,15 +935,14 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                                 (tis.TextRange.EndRow <= tempRout.TextPos.EndRow))
                             {
                                 RtnName = tempRout.Name;
+                                tempRout.Dispose();
                                 break;
                             }
                             tempRout.Dispose();
                         }
-                        tempModule.Dispose();
                         break;
                     }
                 }
-                tempTask.Dispose();
             }
             catch (DRAVEVIO.Robotics.GeneralException ge)
             {
@@ -941,6 +951,13 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             catch (Exception exc)
             {
                 ExceptionHelp.GenerateException(this, "GetModuleAndRoutineFromTargetInfo", exc);
+            }
+            finally
+            {
+                if (tempModule != null)
+                    tempModule.Dispose();
+                if (tempTask != null)
+                    tempTask.Dispose();
             }
         }
 
@@ -1306,7 +1323,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		{
 			try
 			{
-				_tbDescription.Text = _alphaPad.SelectedText;
+				if (_alphaPad.DialogResult == DialogResult.OK)
+					_tbDescription.Text = _alphaPad.SelectedText;
 
 				_alphaPad.Dispose();
 			}
@@ -1325,7 +1343,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         {
             try
             {
-                _alphaPad.ShowMe(this.Parent.Parent);				
+                _alphaPad.ShowMe(_partView ? this.Parent.Parent.Parent.Parent.Parent : this.Parent.Parent);
             }
             catch (Exception exc)
             {

@@ -195,8 +195,15 @@ namespace HotEdit.Tests
                 Keyboard().SelectedText = "Pick_Place";
                 Press(Keyboard(), "OK");
                 Get<Button>(fileManager, "_descriptionButton").PerformClick();
+                Keyboard().SelectedText = "Pick -- place";
+                Press(Keyboard(), "OK");
+                Assert.ThrowsAny<Exception>(() => Find(Get<object>(fileManager, "_cmdBar"), "OK").PerformClick());
+                Get<Button>(fileManager, "_descriptionButton").PerformClick();
                 Keyboard().SelectedText = "Pick and place";
                 Press(Keyboard(), "OK");
+                Get<Button>(fileManager, "_descriptionButton").PerformClick();
+                Keyboard().SelectedText = "Cancelled";
+                Press(Keyboard(), "Cancel");
                 Find(Get<object>(fileManager, "_cmdBar"), "OK").PerformClick();
 
                 string saved = File.ReadAllText(Path.Combine(p.Folder, "HOME", "Pick_Place.sel"));
