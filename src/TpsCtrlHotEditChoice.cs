@@ -289,7 +289,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					// Removes the border
 					System.Drawing.Pen p = new System.Drawing.Pen(this.BackColor);
 					e.Graphics.DrawRectangle(p,0,0,(this.Width)-1,(this.Height)-1);
-					p.Dispose();e.Graphics.Dispose();
+					p.Dispose();
 					if(this.Items.Count > 0 && this.SelectedIndex >= 0)
                     {
 						int index = (this.SelectedIndex - this.TopItem.Index) * 32;

@@ -33,6 +33,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         _minusIcon,
                         _dotIcon,
                         _selectButtonIcon;
+
+    private string _selectButtonIconName;
 		
     #endregion
 
@@ -129,11 +131,12 @@ namespace DRAVEVIO.Robotics.Tps.Controls
     {
       get
       {
-        return (_selectButtonIcon.ToString());
+        return (_selectButtonIconName);
       }
       set
       {
         _selectButtonIcon = _tpsRM.GetImage(value);
+        _selectButtonIconName = value;
         _selectButton.BackgroundImage = _selectButtonIcon;
         _selectButton.Size = new Size(_selectButtonIcon.Width,_selectButtonIcon.Height);
       }
@@ -459,7 +462,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
           p.Dispose();
         }
       
-        pe.Graphics.Dispose();
+        imageAttr.Dispose();
       
 			}
 			catch(GeneralException ex)

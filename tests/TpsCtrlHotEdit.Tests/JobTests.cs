@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -63,6 +64,15 @@ namespace HotEdit.Tests
                 Tap(p.Choice, "pTrack10");
                 PressRowButton(p.Choice);
                 Assert.Equal(new[] { "pTrack20 0.0" }, p.ChoiceRows());
+
+                // a repaint leaves the caller's Graphics usable
+                using (Bitmap image = new Bitmap(480, 320))
+                using (Graphics graphics = Graphics.FromImage(image))
+                {
+                    Call(p.Choice, "OnPaint", new PaintEventArgs(graphics, Rectangle.Empty));
+                    Call(p.Tree, "OnPaint", new PaintEventArgs(graphics, Rectangle.Empty));
+                    graphics.Clear(Color.White);
+                }
             }
         }
 
