@@ -912,7 +912,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
                         _tpsTree.SelectedNode.Nodes.Add(node);
                     }
-                    mod.Dispose();
                 }
             }
             catch (DRAVEVIO.Robotics.GeneralException ex)
@@ -925,6 +924,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             }
             finally
             {
+                if (mod != null)
+                    mod.Dispose();
                 // Reset the cursor to the default for all controls.
                 Cursor.Current = Cursors.Default;
             }
@@ -1261,6 +1262,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                                 i++;
                                 ch = RapidLine[i];
                             }
+                        }
+                        // A longer name that only begins with this routine's name is another routine
+                        if (isEqual && (char.IsLetterOrDigit(ch) || ch == '_'))
+                        {
+                            isEqual = false;
                         }
                         if (isEqual)
                         {

@@ -261,8 +261,12 @@ namespace HotEdit.Tests
         [Fact]
         public void Part_view_lists_parts_and_seams_applies_to_a_seam_and_closes()
         {
-            using (Pendant p = new Pendant().OpenPartView())
+            using (Pendant p = new Pendant())
             {
+                // a call of a routine that welds nothing, named like one that does
+                p.Edit(Path.Combine("RAPID", "T_ROB1", "ArcWeld.mod"), "Weld_Corner;", "Weld_Corner;\n        Weld_CornerCheck;");
+                p.Edit(Path.Combine("RAPID", "T_ROB1", "ArcWeld.mod"), "ENDMODULE", "    PROC Weld_CornerCheck()\n        MoveJ pApproach, v1000, z50, tWeldGun;\n    ENDPROC\nENDMODULE");
+                p.OpenPartView();
                 Assert.Equal(new[] { "part1", "part2" }, p.TreeRows());
                 p.TapTree("part1", "Weld_Corner");
                 Assert.Equal(new[] { "part1", "Seam_A", "Seam_B", "Weld_Corner", "Corner", "part2" }, p.TreeRows());
