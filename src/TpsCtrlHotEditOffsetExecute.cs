@@ -256,7 +256,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
           _currentSession.TargetInfoCol.Clear();
           _state = State.Empty;
           if (_logToProdMonitoring)
-                ThreadPool.QueueUserWorkItem(new WaitCallback(LogToProductionMonitoring));
+                ThreadPool.QueueUserWorkItem(new WaitCallback(LogToProductionMonitoring), _seamDispParams);
         }
       }
         catch (GeneralException gEx)
@@ -318,7 +318,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
           _seamDispParams[0].NewRotY = 0;
           _seamDispParams[0].NewRotZ = 0;
           _seamDispParams[0].DispMag = 0;
-          ThreadPool.QueueUserWorkItem(new WaitCallback(LogToProductionMonitoring));
+          ThreadPool.QueueUserWorkItem(new WaitCallback(LogToProductionMonitoring), _seamDispParams);
         }
       }
       catch (GeneralException gEx)
@@ -393,7 +393,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
           _currentSession.TargetInfoCol.Clear();
           _state = State.Empty;
           if (_logToProdMonitoring)
-            ThreadPool.QueueUserWorkItem(new WaitCallback(LogToProductionMonitoring));
+            ThreadPool.QueueUserWorkItem(new WaitCallback(LogToProductionMonitoring), _seamDispParams);
         }
       }
       catch (GeneralException gEx)
@@ -454,7 +454,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
           _seamDispParams[0].NewRotY = 0;
           _seamDispParams[0].NewRotZ = 0;
           _seamDispParams[0].DispMag = 0;
-          ThreadPool.QueueUserWorkItem(new WaitCallback(LogToProductionMonitoring));
+          ThreadPool.QueueUserWorkItem(new WaitCallback(LogToProductionMonitoring), _seamDispParams);
         }
       }
       catch (GeneralException gEx)
@@ -660,7 +660,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
           {
               if (dispMag > 0 || rotMag > 0)
               {
-                  ThreadPool.QueueUserWorkItem(new WaitCallback(LogToProductionMonitoring));
+                  ThreadPool.QueueUserWorkItem(new WaitCallback(LogToProductionMonitoring), _seamDispParams);
               }
           }
       }
@@ -715,39 +715,42 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         UserDefined uddata;
         Bool bData;
         RapidData rdSeamDispRecords = null;
+        // Each change hands its own records; one change is logged at a time
+        SeamDispParam[] seamDispParams = (SeamDispParam[])initData;
+        Monitor.Enter(_logToProdMonitoringLock);
         try
         {
             _autoResetEvt = new AutoResetEvent(false);
             rdSeamDispRecords = _controller.Rapid.GetRapidData("tblSeamDispRec");
-            for (int i = 0; i <= _seamDispParams.Length - 1; i++)
+            for (int i = 0; i <= seamDispParams.Length - 1; i++)
             {
                 uddata = (UserDefined)rdSeamDispRecords.Value;
-                uddata.Components[0].FillFromString(_seamDispParams[i].TargetName);
-                uddata.Components[1].FillFromString(_seamDispParams[i].ProcName);
-                uddata.Components[2].FillFromString(_seamDispParams[i].SeamName);
-                uddata.Components[3].FillFromString(_seamDispParams[i].ModuleName);
-                uddata.Components[4].FillFromString(_seamDispParams[i].PartName);
-                uddata.Components[5].FillFromString(_seamDispParams[i].Operation);
-                uddata.Components[6].FillFromString(_seamDispParams[i].DispMag.ToString());
-                uddata.Components[7].FillFromString(_seamDispParams[i].NewX.ToString());
-                uddata.Components[8].FillFromString(_seamDispParams[i].NewY.ToString());
-                uddata.Components[9].FillFromString(_seamDispParams[i].NewZ.ToString());
-                uddata.Components[10].FillFromString(_seamDispParams[i].NewRotX.ToString());
-                uddata.Components[11].FillFromString(_seamDispParams[i].NewRotY.ToString());
-                uddata.Components[12].FillFromString(_seamDispParams[i].NewRotZ.ToString());
-                uddata.Components[13].FillFromString(_seamDispParams[i].DeltaX.ToString());
-                uddata.Components[14].FillFromString(_seamDispParams[i].DeltaY.ToString());
-                uddata.Components[15].FillFromString(_seamDispParams[i].DeltaZ.ToString());
-                uddata.Components[16].FillFromString(_seamDispParams[i].DeltaRotX.ToString());
-                uddata.Components[17].FillFromString(_seamDispParams[i].DeltaRotY.ToString());
-                uddata.Components[18].FillFromString(_seamDispParams[i].DeltaRotZ.ToString());
-                uddata.Components[19].FillFromString(_seamDispParams[i].UserID);
-                uddata.Components[20].FillFromString(_seamDispParams[i].RobotID);
+                uddata.Components[0].FillFromString(seamDispParams[i].TargetName);
+                uddata.Components[1].FillFromString(seamDispParams[i].ProcName);
+                uddata.Components[2].FillFromString(seamDispParams[i].SeamName);
+                uddata.Components[3].FillFromString(seamDispParams[i].ModuleName);
+                uddata.Components[4].FillFromString(seamDispParams[i].PartName);
+                uddata.Components[5].FillFromString(seamDispParams[i].Operation);
+                uddata.Components[6].FillFromString(seamDispParams[i].DispMag.ToString());
+                uddata.Components[7].FillFromString(seamDispParams[i].NewX.ToString());
+                uddata.Components[8].FillFromString(seamDispParams[i].NewY.ToString());
+                uddata.Components[9].FillFromString(seamDispParams[i].NewZ.ToString());
+                uddata.Components[10].FillFromString(seamDispParams[i].NewRotX.ToString());
+                uddata.Components[11].FillFromString(seamDispParams[i].NewRotY.ToString());
+                uddata.Components[12].FillFromString(seamDispParams[i].NewRotZ.ToString());
+                uddata.Components[13].FillFromString(seamDispParams[i].DeltaX.ToString());
+                uddata.Components[14].FillFromString(seamDispParams[i].DeltaY.ToString());
+                uddata.Components[15].FillFromString(seamDispParams[i].DeltaZ.ToString());
+                uddata.Components[16].FillFromString(seamDispParams[i].DeltaRotX.ToString());
+                uddata.Components[17].FillFromString(seamDispParams[i].DeltaRotY.ToString());
+                uddata.Components[18].FillFromString(seamDispParams[i].DeltaRotZ.ToString());
+                uddata.Components[19].FillFromString(seamDispParams[i].UserID);
+                uddata.Components[20].FillFromString(seamDispParams[i].RobotID);
                 rdSeamDispRecords.Value = uddata;
                 bData = (Bool)_rdSeamDispChange.Value;
                 bData.FillFromBool(true);
                 _rdSeamDispChange.Value = bData;
-                if (i < _seamDispParams.Length - 1)
+                if (i < seamDispParams.Length - 1)
                 {
                     _autoResetEvt.WaitOne();
                 }
@@ -784,6 +787,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     _autoResetEvt.Close();
                 _autoResetEvt = null;
             }
+            Monitor.Exit(_logToProdMonitoringLock);
         }
     }
 
@@ -986,6 +990,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
     private RapidData _rdSeamDispChange;
     private AutoResetEvent _autoResetEvt;
     private readonly object _autoResetEvtLock = new object();
+    private readonly object _logToProdMonitoringLock = new object();
     public struct SeamDispParam
     {
         public string TargetName;
